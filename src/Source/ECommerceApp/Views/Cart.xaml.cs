@@ -200,7 +200,7 @@ namespace ECommerceApp.Views
                 {
                     using (WebClient wc = new WebClient())
                     {
-                        var json = wc.DownloadString("https://api.exchangeratesapi.io/latest?base=ZAR");
+                        var json = wc.DownloadString(MobileConfig.RateLink + "latest?base=ZAR");
                         var parseObject = Newtonsoft.Json.Linq.JObject.Parse(json);                        
 
                         var data = Convert.ToString(parseObject["rates"][Preferences.Get("Currency", "-")]);
@@ -376,11 +376,11 @@ namespace ECommerceApp.Views
                     {
                         using (WebClient wc = new WebClient())
                         {
-                            var json = wc.DownloadString("https://api.exchangeratesapi.io/latest?base=USD");
+                            var json = wc.DownloadString(MobileConfig.RateLink + "latest?base=USD");
                             var parseObject = Newtonsoft.Json.Linq.JObject.Parse(json);
 
-                            var data = Convert.ToString(parseObject["rates"]["USD"]);
-                            Preferences.Set("Currency", "UGX");
+                            var data = Convert.ToString(parseObject["rates"][curr]);
+                            Preferences.Set("Currency", curr);
                             Preferences.Set("Rate", double.Parse(data));
 
                         }

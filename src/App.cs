@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace ECommerceApp
+{
+    public partial class App : Application
+    {
+        public App()
+        {
+            MainPage = new NavigationPage(new MainPage());
+        }
+    }
+}
