@@ -93,6 +93,7 @@ public static class Phone
         {
             case Label label when !string.IsNullOrEmpty(label.Text): screen.AppendLine(label.Text); break;
             case Button button: screen.AppendLine($"{name}[{button.Text}]{(button.IsEnabled ? "" : " (disabled)")}"); break;
+            case Image image when element.StyleId != null: screen.AppendLine(name + image.Source); break;
             case InputView input: screen.AppendLine($"{name}{input.Text ?? "(" + input.Placeholder + ")"}"); break;
             case Picker picker:
                 screen.AppendLine($"{name}{picker.Title} {string.Join(" | ", picker.Items.Select((text, i) => $"{i}. {text}"))}; chosen: {(picker.SelectedIndex < 0 ? "none" : picker.Items[picker.SelectedIndex])}");
