@@ -135,6 +135,8 @@ public class AccountJobsTests : AppTest
         Do("back");
         LogIn();
         Assert.Contains("PRIVACY POLICY\nBrightway Hardware is a Free app.", Do("item lv_menuList 4"));
+        Do("back");
+        Assert.Contains("ABOUT BRIGHTWAY HARDWARE\n", Do("tap cmdAbout"));
     }
 
     [Fact]
@@ -151,6 +153,8 @@ public class AccountJobsTests : AppTest
     {
         Do("tap cmdLogin");
         Do("tap cmdGoogle");
-        Assert.Contains("[alert] Google sign-in is not available here.", Output.ToString());
+        Do("tap cmdRegister");
+        Do("tap cmdGoogle");
+        Assert.Equal(2, Output.ToString().Split("[alert] Google sign-in is not available here.").Length - 1);
     }
 }

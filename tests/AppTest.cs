@@ -37,6 +37,13 @@ public abstract class AppTest : IDisposable
         return Do("tap cmdLogin");
     }
 
+    protected void LogInAndGoHome()
+    {
+        LogIn();
+        Do("back");
+        Do("back");
+    }
+
     protected void AddToCart(int category, int product)
     {
         Do("item lv_menuList " + category);

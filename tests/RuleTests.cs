@@ -22,30 +22,12 @@ public class RuleTests : AppTest
     [Fact]
     public void Checkout_needs_a_shipping_choice_when_logged_in()
     {
-        LogIn();
-        Do("back");
-        Do("back");
+        LogInAndGoHome();
         AddToCart(2, 0);
         Do("tap cmdCart");
         Assert.Contains("== My Cart ==", Do("tap cmdCheckOut"));
         Assert.Contains("[alert] You MUST select a shipping option first", Output.ToString());
         Do("pick txtDestination 1");
         Assert.Contains("AMOUNT PAYABLE:\n UGX 94,000", Do("tap cmdCheckOut"));
-    }
-
-    [Fact]
-    public void A_phone_number_in_the_local_format_becomes_international()
-    {
-        LogIn();
-        Do("back");
-        Do("back");
-        AddToCart(2, 0);
-        Do("tap cmdCart");
-        Do("pick txtDestination 0");
-        Do("tap cmdCheckOut");
-        Do("type txtPayPhone 0701234567");
-        Do("tap cmdPayment");
-        Assert.Equal("256701234567", Preferences.Get("PayPhone", "-"));
-        Assert.Contains("\"payphone\":\"256701234567\"", Call("mobile_api.aspx", "OrderHistory&username=jane@example.com"));
     }
 }

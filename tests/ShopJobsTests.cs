@@ -28,9 +28,7 @@ public class ShopJobsTests : AppTest
         Do("tap cmdSubmit");
         Assert.Contains("[toast] Please Login first to submit a job request", Output.ToString());
         Do("back");
-        LogIn();
-        Do("back");
-        Do("back");
+        LogInAndGoHome();
         Do("item lv_featuredList 1");
         Do("pick txtDestination 1");
         Do("type txtJobDescription Screen flickers");
@@ -82,9 +80,7 @@ public class ShopJobsTests : AppTest
     [Fact]
     public void Wishlist_keeps_the_users_products()
     {
-        LogIn();
-        Do("back");
-        Do("back");
+        LogInAndGoHome();
         Do("item lv_menuList 2");
         Do("item lv_menuList 0");
         Do("tap cmdAddWishList", "Yes");
@@ -115,9 +111,7 @@ public class ShopJobsTests : AppTest
     [Fact]
     public void Review_steps_the_rating_and_stores_the_comment()
     {
-        LogIn();
-        Do("back");
-        Do("back");
+        LogInAndGoHome();
         Do("item lv_menuList 1");
         Do("item lv_menuList 0");
         Assert.Contains("img_rating: File: star5.png", Do("tap cmdComment"));
@@ -178,23 +172,22 @@ public class ShopJobsTests : AppTest
     }
 
     [Fact]
-    public void Cancel_order_cancels_it_and_opens_a_new_cart()
+    public void Cancel_order_cancels_it_and_opens_a_new_cart_and_a_local_phone_number_becomes_international()
     {
-        LogIn();
-        Do("back");
-        Do("back");
+        LogInAndGoHome();
         AddToCart(2, 0);
         Do("tap cmdCart");
         Do("pick txtDestination 0");
         Do("tap cmdCheckOut");
-        Do("type txtPayPhone 256772123456");
+        Do("type txtPayPhone 0701234567");
         Do("tap cmdPayment");
+        Assert.Equal("256701234567", Preferences.Get("PayPhone", "-"));
         var cartNo = Preferences.Get("cartno", "0");
         Do("tap cmdCancel");
         Assert.Contains("[alert] Order Cancelled", Output.ToString());
         Assert.IsType<ECommerceApp.MainPage>(Top);
         Assert.NotEqual(cartNo, Preferences.Get("cartno", "0"));
-        Assert.Contains("\"cart_checkout\":\"Cancelled\"", Call("mobile_api.aspx", "OrderHistory&username=jane@example.com"));
+        Assert.Contains("\"cart_checkout\":\"Cancelled\",\"order_notes\":\"Same as Client\",\"payphone\":\"256701234567\"", Call("mobile_api.aspx", "OrderHistory&username=jane@example.com"));
     }
 
     [Fact]
