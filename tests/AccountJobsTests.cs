@@ -7,10 +7,7 @@ public class AccountJobsTests : AppTest
     [Fact]
     public void Login_grants_the_profile_only_with_the_right_password()
     {
-        Do("tap cmdLogin");
-        Do("type txtEmail jane@example.com");
-        Do("type txtPassword wrong");
-        Assert.Contains("LOGIN", Do("tap cmdLogin"));
+        Assert.Contains("LOGIN", LogIn("jane@example.com", "wrong"));
         Assert.Contains("[alert] Access Denied. Check Email and Password.", Output.ToString());
         Do("type txtPassword secret1");
         Assert.Contains("== My Profile ==", Do("tap cmdLogin"));
