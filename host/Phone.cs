@@ -4,6 +4,7 @@
 //   tap NAME | type NAME TEXT | pick NAME N | item NAME N | back
 // A dialog's question is answered on the next line.
 using System.Collections;
+using System.Runtime.InteropServices;
 using System.Text;
 using CarouselView.FormsPlugin.Abstractions;
 using DLToolkit.Forms.Controls;
@@ -16,6 +17,8 @@ public static class Phone
     public static void Main(string[] args)
     {
         var url = args.Length > 0 ? args[0] : new ShopServer().Url;
+        using var interrupt = PosixSignalRegistration.Create(PosixSignal.SIGINT, _ => Environment.Exit(130));
+        using var terminate = PosixSignalRegistration.Create(PosixSignal.SIGTERM, _ => Environment.Exit(143));
         var app = Start(url);
         Console.WriteLine(Screen(Top(app)));
         for (var command = Console.ReadLine(); command != null; command = Console.ReadLine())

@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -25,7 +26,7 @@ public sealed class ShopServer : IDisposable
     {
         using var server = new ShopServer(args.Length > 0 ? int.Parse(args[0]) : 5080);
         Console.WriteLine("Shop server stand-in listening on " + server.Url);
-        Thread.Sleep(Timeout.Infinite);
+        server.app.WaitForShutdown();
     }
 
     public ShopServer(int port = 0)
