@@ -12,6 +12,7 @@ public class AccountJobsTests : AppTest
         Do("type txtPassword secret1");
         Assert.Contains("== My Profile ==", Do("tap cmdLogin"));
         Assert.Equal("jane@example.com", Preferences.Get("username", "-"));
+        Assert.DoesNotContain(Server.Log, request => request.Contains("secret1"));
     }
 
     [Fact]
@@ -46,6 +47,7 @@ public class AccountJobsTests : AppTest
         Do("back");
         Do("back");
         Assert.Contains("SAM OKELLO\n", LogIn("sam@example.com", "pass99"));
+        Assert.DoesNotContain(Server.Log, request => request.Contains("pass99"));
     }
 
     [Fact]
@@ -70,6 +72,7 @@ public class AccountJobsTests : AppTest
         Assert.Contains("[toast] Password Changed", Output.ToString());
         Do("item lv_menuList 5", "Yes");
         Assert.Contains("JANE DOE", LogIn("jane@example.com", "newpass7"));
+        Assert.DoesNotContain(Server.Log, request => request.Contains("secret1") || request.Contains("newpass7"));
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using ECommerceApp.Libraries;
 using Plugin.GoogleClient;
 using Plugin.GoogleClient.Shared;
 using System;
+using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
@@ -30,9 +31,10 @@ namespace ECommerceApp.Views
                 {
                     try
                     {
-                        string Address = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=CreateAccount&user_email={0}&user_password={1}&user_phone={2}&city={3}&user_address={4}&user_names={5}", Uri.EscapeDataString(txtEmail.Text ?? string.Empty), Uri.EscapeDataString(txtPassword.Text ?? string.Empty), Uri.EscapeDataString(txtPhone.Text ?? string.Empty), Uri.EscapeDataString(txtCity.Text ?? string.Empty), Uri.EscapeDataString(txtAddress.Text ?? string.Empty), Uri.EscapeDataString(txtFullName.Text ?? string.Empty));
+                        string Address = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=CreateAccount&user_email={0}&user_phone={1}&city={2}&user_address={3}&user_names={4}", Uri.EscapeDataString(txtEmail.Text ?? string.Empty), Uri.EscapeDataString(txtPhone.Text ?? string.Empty), Uri.EscapeDataString(txtCity.Text ?? string.Empty), Uri.EscapeDataString(txtAddress.Text ?? string.Empty), Uri.EscapeDataString(txtFullName.Text ?? string.Empty));
+                        var Password = new FormUrlEncodedContent(new Dictionary<string, string> { { "user_password", txtPassword.Text ?? string.Empty } });
 
-                        var result = await _client.GetStringAsync(Address);
+                        var result = await (await _client.PostAsync(Address, Password)).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
                         if (result.Contains("Created"))
                         {
                             Acr.UserDialogs.UserDialogs.Instance.Toast(result);
@@ -67,7 +69,7 @@ namespace ECommerceApp.Views
             }
             catch(Exception err)
             {
-                Acr.UserDialogs.UserDialogs.Instance.Alert(err.Data.ToString());
+                Acr.UserDialogs.UserDialogs.Instance.Alert(err.Message);
             }
         }
     }

@@ -20,6 +20,9 @@ public sealed class ShopServer : IDisposable
     readonly JObject db;
     readonly Dictionary<string, byte[]> uploads = new Dictionary<string, byte[]>();
 
+    // The server's access log: the path and query of each request, as a real server records them.
+    public readonly List<string> Log = new List<string>();
+
     public string Url { get; }
 
     public static void Main(string[] args)
@@ -48,9 +51,11 @@ public sealed class ShopServer : IDisposable
     {
         var request = context.Request;
         var form = request.HasFormContentType ? await request.ReadFormAsync() : null;
-        string Q(string key) => request.Query[key].ToString();
+        string Q(string key) => form != null && form.ContainsKey(key) ? form[key].ToString() : request.Query[key].ToString();
         object answer;
         lock (db)
+        {
+            Log.Add(request.Path + request.QueryString);
             answer = request.Path.Value switch
             {
                 "/mobile/mobile_api.aspx" => Mobile(Q, form),
@@ -58,6 +63,7 @@ public sealed class ShopServer : IDisposable
                 "/latest" => Rates(Q("base")),
                 _ => null
             };
+        }
         if (answer == null) context.Response.StatusCode = 404;
         else if (answer is string text) await context.Response.WriteAsync(text);
         else

@@ -7,6 +7,7 @@ using Plugin.FilePicker.Abstractions;
 using Plugin.GoogleClient;
 using Plugin.GoogleClient.Shared;
 using System;
+using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
@@ -52,9 +53,10 @@ namespace ECommerceApp.Views
                     try
                     {
 
-                        var url = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=Login&username={0}&pass={1}&cartNo={2}&carttotal={3}", Uri.EscapeDataString(txtEmail.Text ?? ""), Uri.EscapeDataString(txtPassword.Text ?? ""), Uri.EscapeDataString(Preferences.Get("cartno", "0") ?? ""), Uri.EscapeDataString(Preferences.Get("carttotal", "0") ?? ""));
+                        var url = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=Login&username={0}&cartNo={1}&carttotal={2}", Uri.EscapeDataString(txtEmail.Text ?? ""), Uri.EscapeDataString(Preferences.Get("cartno", "0") ?? ""), Uri.EscapeDataString(Preferences.Get("carttotal", "0") ?? ""));
+                        var pass = new FormUrlEncodedContent(new Dictionary<string, string> { { "pass", txtPassword.Text ?? "" } });
 
-                        string result = await _client.GetStringAsync(url);
+                        string result = await (await _client.PostAsync(url, pass)).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
 
                         if (result == "Denied")
                         {
@@ -142,7 +144,7 @@ namespace ECommerceApp.Views
             }
             catch (Exception exc)
             {
-                UserDialogs.Instance.Alert(exc.Data.ToString());
+                UserDialogs.Instance.Alert(exc.Message);
             }
         }
 

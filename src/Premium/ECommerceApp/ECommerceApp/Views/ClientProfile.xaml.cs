@@ -96,11 +96,11 @@ namespace ECommerceApp.Views
                     try
                     {
                         string DataString = MobileConfig.GetWebAddress() +
-                            String.Format("mobile_api.aspx?data=PasswordCheck&username={0}&pass={1}",
-                             Uri.EscapeDataString(Preferences.Get("username", "-")),
-                             Uri.EscapeDataString(CurrPass ?? ""));
+                            String.Format("mobile_api.aspx?data=PasswordCheck&username={0}",
+                             Uri.EscapeDataString(Preferences.Get("username", "-")));
+                        var Password = new FormUrlEncodedContent(new Dictionary<string, string> { { "pass", CurrPass ?? "" } });
 
-                        string response = await _client.GetStringAsync(DataString);
+                        string response = await (await _client.PostAsync(DataString, Password)).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
                         
                         if (response == "Denied")
                         {
@@ -151,11 +151,11 @@ namespace ECommerceApp.Views
                     try
                     {
                         string DataString = MobileConfig.GetWebAddress() +
-                            String.Format("mobile_api.aspx?data=PasswordChange&username={0}&pass={1}",
-                             Uri.EscapeDataString(Preferences.Get("username", "-")),
-                             Uri.EscapeDataString(newPass ?? ""));
+                            String.Format("mobile_api.aspx?data=PasswordChange&username={0}",
+                             Uri.EscapeDataString(Preferences.Get("username", "-")));
+                        var Password = new FormUrlEncodedContent(new Dictionary<string, string> { { "pass", newPass ?? "" } });
 
-                        string response = await _client.GetStringAsync(DataString);
+                        string response = await (await _client.PostAsync(DataString, Password)).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
                         Acr.UserDialogs.UserDialogs.Instance.Toast(response);
 
                         return;
