@@ -1,3 +1,4 @@
+using System.Globalization;
 using ECommerceApp;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -10,6 +11,7 @@ public abstract class AppTest : IDisposable
     protected readonly ShopServer Server = new ShopServer();
     protected readonly StringWriter Output = new StringWriter();
     protected App App;
+    readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
     protected AppTest()
     {
@@ -56,5 +58,9 @@ public abstract class AppTest : IDisposable
     protected string Call(string api, string data) =>
         new HttpClient().GetStringAsync(Server.Url + "mobile/" + api + "?data=" + data).Result;
 
-    public void Dispose() => Server.Dispose();
+    public void Dispose()
+    {
+        CultureInfo.CurrentCulture = culture;
+        Server.Dispose();
+    }
 }

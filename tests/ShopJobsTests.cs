@@ -193,23 +193,25 @@ public class ShopJobsTests : AppTest
     [Fact]
     public void Currency_selector_keeps_the_rate_and_prices_follow_it()
     {
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
         Do("tap cmdCurrency");
         Assert.IsType<CurrencySelector>(Top);
         Do("item lv_currencyList 1");
         Assert.Contains("[toast] Currency Changed to ZAR - Rand", Output.ToString());
         Assert.Equal(("ZAR", "18.5"), (Preferences.Get("Currency", "-"), Preferences.Get("Rate", "-")));
         Do("tap cmdClose");
-        Assert.Contains("lv_menuList 0. LENOVO THINKPAD E14 | ZAR 46,250,000", Do("item lv_menuList 0"));
+        Assert.Contains("lv_menuList 0. LENOVO THINKPAD E14 | ZAR 46.250.000", Do("item lv_menuList 0"));
     }
 
     [Fact]
     public void Cart_currency_prompt_keeps_the_chosen_currency_and_rate()
     {
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
         AddToCart(2, 0);
         Do("tap cmdCart");
         var cart = Do("tap cmdCurrency", "GBP");
         Assert.Equal(("GBP", "0.79"), (Preferences.Get("Currency", "-"), Preferences.Get("Rate", "-")));
         Assert.Contains("| CUR :: GBP", cart);
-        Assert.Contains("Unit Price: 67,150 | 67,150", cart);
+        Assert.Contains("Unit Price: 67.150 | 67.150", cart);
     }
 }

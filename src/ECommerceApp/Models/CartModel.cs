@@ -22,9 +22,9 @@ namespace ECommerceApp.Models
 
         public string photoLink => "https://media-host.example/img/product-img/" + photo;
 
-        public double real_price => price * Double.Parse(Preferences.Get("Rate", "1"));
+        public double real_price => price * Preferences.Get("Rate", 1.0);
 
-        public double real_total => total * Double.Parse(Preferences.Get("Rate", "1"));
-        public double real_total_amount => total_amount * Double.Parse(Preferences.Get("Rate", "1"));
+        public double real_total => total * Preferences.Get("Rate", 1.0);
+        public double real_total_amount => total_amount * Preferences.Get("Rate", 1.0);
     }
 }

@@ -28,7 +28,7 @@ namespace ECommerceApp.Models
 
         public string photoLink => $"http://service-portal.example/img/product-img/{photo}";
 
-        public string price_data => $"{Preferences.Get("Currency", "UGX")} {(price * Double.Parse(Preferences.Get("Rate","1"))).ToString("0,0")}";
+        public string price_data => $"{Preferences.Get("Currency", "UGX")} {(price * Preferences.Get("Rate", 1.0)).ToString("0,0")}";
 
         public string productname => product_name.ToUpper();
 
