@@ -179,6 +179,12 @@ public class ShopJobsTests : AppTest
         Do("tap cmdCart");
         Do("pick txtDestination 0");
         Do("tap cmdCheckOut");
+        foreach (var wrong in new[] { "+256701234567", "25670123456" })
+        {
+            Do("type txtPayPhone " + wrong);
+            Assert.Contains("txtPayPhone: " + wrong, Do("tap cmdPayment"));
+        }
+        Assert.Equal(2, Output.ToString().Split("[alert] Invalid Phone No. Please follow format: 2567XXXXXXXX").Length - 1);
         Do("type txtPayPhone 0701234567");
         Do("tap cmdPayment");
         Assert.Equal("256701234567", Preferences.Get("PayPhone", "-"));

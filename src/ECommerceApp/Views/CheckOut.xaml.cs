@@ -41,10 +41,13 @@ namespace ECommerceApp.Views
             {
 
                 //Reformat to preferred format if user precedes 0 with number
-                if (!txtPayPhone.Text.StartsWith("256") || txtPayPhone.Text.Length != 12 || txtPayPhone.Text == null)
+                if (txtPayPhone.Text.StartsWith("0"))
                     { 
                         txtPayPhone.Text = "256" + txtPayPhone.Text.Substring(1, txtPayPhone.Text.Length-1);
                 }
+
+                if (!txtPayPhone.Text.StartsWith("256") || txtPayPhone.Text.Length != 12)
+                    throw new FormatException();
 
                 if (Preferences.Get("PendingPayment", "N") == "Y")
                 {
