@@ -23,21 +23,26 @@ namespace ECommerceApp.Views
         private async void cmdCheckOut_Clicked(object sender, EventArgs e)
         {
             if (cmdCheckOut.Text.Contains("Back")){
+                try
+                {
+                    //CreateCart
+                    string cartNo = new Random().Next(10000, 99999).ToString();
+                    string weburl = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=CreateCart&cartNo={0}&username={1}", cartNo, Preferences.Get("username", cartNo));
+                    string ret_cartno = await _client.GetStringAsync(weburl);
 
-                //CreateCart
-                string cartNo = new Random().Next(10000, 99999).ToString();
-                string weburl = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=CreateCart&cartNo={0}&username={1}", cartNo, Preferences.Get("username", cartNo));
-                string ret_cartno = await _client.GetStringAsync(weburl);
+                    Preferences.Set("cartno", ret_cartno);
+                    Preferences.Set("cartItems", "0");
+                    Preferences.Set("PendingPayment", "N");
+                    Preferences.Set("paytotal", "0");
 
-                Preferences.Set("cartno", ret_cartno);
-                Preferences.Set("cartItems", "0");
-                Preferences.Set("PendingPayment", "N");
-                Preferences.Set("paytotal", "0");
+                    UserDialogs.Instance.Toast("New Cart Created. No: " + ret_cartno);
 
-                UserDialogs.Instance.Toast("New Cart Created. No: " + ret_cartno);
-
-                await Navigation.PopToRootAsync();
-
+                    await Navigation.PopToRootAsync();
+                }
+                catch (Exception)
+                {
+                    UserDialogs.Instance.Alert("Sorry. A connection to Harbor Lane Market could not be made. Check your link and try again");
+                }
             }
             else
             {
@@ -99,24 +104,32 @@ namespace ECommerceApp.Views
 
         private async void cmdCancel_Clicked(object sender, EventArgs e)
         {
-            await CancelOrder();
+            if (!await CancelOrder())
+                return;
 
-            //CreateCart
-            string cartNo = new Random().Next(10000, 99999).ToString();
-            string weburl = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=CreateCart&cartNo={0}&username={1}", cartNo, Preferences.Get("username", cartNo));
-            string ret_cartno = await _client.GetStringAsync(weburl);
+            try
+            {
+                //CreateCart
+                string cartNo = new Random().Next(10000, 99999).ToString();
+                string weburl = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=CreateCart&cartNo={0}&username={1}", cartNo, Preferences.Get("username", cartNo));
+                string ret_cartno = await _client.GetStringAsync(weburl);
 
-            Preferences.Set("cartno", ret_cartno);
-            Preferences.Set("cartItems", "0");
-            Preferences.Set("PendingPayment", "N");
-            Preferences.Set("paytotal", "0");
+                Preferences.Set("cartno", ret_cartno);
+                Preferences.Set("cartItems", "0");
+                Preferences.Set("PendingPayment", "N");
+                Preferences.Set("paytotal", "0");
 
-            UserDialogs.Instance.Toast("New Cart Created. No: " + ret_cartno);
+                UserDialogs.Instance.Toast("New Cart Created. No: " + ret_cartno);
 
-            await Navigation.PopToRootAsync();
+                await Navigation.PopToRootAsync();
+            }
+            catch (Exception)
+            {
+                UserDialogs.Instance.Alert("Sorry. A connection to Harbor Lane Market could not be made. Check your link and try again");
+            }
         }
 
-        protected async Task CancelOrder()
+        protected async Task<bool> CancelOrder()
         {
             using (var dialog = UserDialogs.Instance.Loading("Cancelling Order..."))
             {
@@ -132,7 +145,7 @@ namespace ECommerceApp.Views
 
                         UserDialogs.Instance.Alert(result);
 
-
+                        return true;
                     }
                     catch (Exception ex)
                     {
@@ -145,6 +158,7 @@ namespace ECommerceApp.Views
                     UserDialogs.Instance.Alert("Sorry! No Internet Connection");
                 }
             }
+            return false;
         }
     }
 }
