@@ -229,5 +229,9 @@ public class ShopJobsTests : AppTest
         Assert.Equal(("GBP", "0.79"), (Preferences.Get("Currency", "-"), Preferences.Get("Rate", "-")));
         Assert.Contains("| CUR :: GBP", cart);
         Assert.Contains("Unit Price: 67.150 | 67.150", cart);
+        Assert.Contains("| CUR :: ZAR", Do("tap cmdCurrency", "zar"));
+        Assert.Contains("| CUR :: ZAR", Do("tap cmdCurrency", "XYZ"));
+        Assert.Contains("[alert] Sorry. The rate of XYZ could not be found.", Output.ToString());
+        Assert.Equal(("ZAR", "18.5"), (Preferences.Get("Currency", "-"), Preferences.Get("Rate", "-")));
     }
 }

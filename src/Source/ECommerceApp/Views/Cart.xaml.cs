@@ -370,7 +370,7 @@ namespace ECommerceApp.Views
 
             try
             {
-                if (curr != "UGX" && curr != "ZAR")
+                if (curr != "UGX")
                 {
                     await Task.Run(() =>
                     {
@@ -380,8 +380,8 @@ namespace ECommerceApp.Views
                             var parseObject = Newtonsoft.Json.Linq.JObject.Parse(json);
 
                             var data = Convert.ToString(parseObject["rates"][curr]);
-                            Preferences.Set("Currency", curr);
                             Preferences.Set("Rate", double.Parse(data));
+                            Preferences.Set("Currency", curr);
 
                         }
 
@@ -392,6 +392,7 @@ namespace ECommerceApp.Views
             }
             catch (Exception d)
             {
+                UserDialogs.Instance.Alert("Sorry. The rate of " + curr + " could not be found. Check the currency and try again");
             }
 
             await ShippingRateInitialiser();
