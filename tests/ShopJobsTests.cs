@@ -214,9 +214,9 @@ public class ShopJobsTests : AppTest
         Assert.IsType<CurrencySelector>(Top);
         Do("item lv_currencyList 1");
         Assert.Contains("[toast] Currency Changed to ZAR - Rand", Output.ToString());
-        Assert.Equal(("ZAR", "18.5"), (Preferences.Get("Currency", "-"), Preferences.Get("Rate", "-")));
+        Assert.Equal(("ZAR", "0.005"), (Preferences.Get("Currency", "-"), Preferences.Get("Rate", "-")));
         Do("tap cmdClose");
-        Assert.Contains("lv_menuList 0. LENOVO THINKPAD E14 | ZAR 46.250.000", Do("item lv_menuList 0"));
+        Assert.Contains("lv_menuList 0. LENOVO THINKPAD E14 | ZAR 12.500", Do("item lv_menuList 0"));
     }
 
     [Fact]
@@ -226,12 +226,12 @@ public class ShopJobsTests : AppTest
         AddToCart(2, 0);
         Do("tap cmdCart");
         var cart = Do("tap cmdCurrency", "GBP");
-        Assert.Equal(("GBP", "0.79"), (Preferences.Get("Currency", "-"), Preferences.Get("Rate", "-")));
+        Assert.Equal(("GBP", "0.000214"), (Preferences.Get("Currency", "-"), Preferences.Get("Rate", "-")));
         Assert.Contains("| CUR :: GBP", cart);
-        Assert.Contains("Unit Price: 67.150 | 67.150", cart);
+        Assert.Contains("Unit Price: 18 | 18", cart);
         Assert.Contains("| CUR :: ZAR", Do("tap cmdCurrency", "zar"));
         Assert.Contains("| CUR :: ZAR", Do("tap cmdCurrency", "XYZ"));
         Assert.Contains("[alert] Sorry. The rate of XYZ could not be found.", Output.ToString());
-        Assert.Equal(("ZAR", "18.5"), (Preferences.Get("Currency", "-"), Preferences.Get("Rate", "-")));
+        Assert.Equal(("ZAR", "0.005"), (Preferences.Get("Currency", "-"), Preferences.Get("Rate", "-")));
     }
 }

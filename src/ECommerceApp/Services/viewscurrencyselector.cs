@@ -45,7 +45,7 @@ namespace ECommerceApp.Views {
                 try {
                     await Task.Run(() => {
                         using (WebClient c = new WebClient()) {
-                            string rate = Convert.ToString(JObject.Parse(c.DownloadString(Libraries.MobileConfig.RateLink + "latest?base=USD"))["rates"][curr], CultureInfo.InvariantCulture);
+                            string rate = Convert.ToString(JObject.Parse(c.DownloadString(Libraries.MobileConfig.RateLink + "latest?base=UGX"))["rates"][curr], CultureInfo.InvariantCulture);
                             Preferences.Set("Currency", curr.ToUpper());
                             Preferences.Set("Rate", double.Parse(rate, CultureInfo.InvariantCulture));
                         }

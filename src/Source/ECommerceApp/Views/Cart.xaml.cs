@@ -376,7 +376,7 @@ namespace ECommerceApp.Views
                     {
                         using (WebClient wc = new WebClient())
                         {
-                            var json = wc.DownloadString(MobileConfig.RateLink + "latest?base=USD");
+                            var json = wc.DownloadString(MobileConfig.RateLink + "latest?base=UGX");
                             var parseObject = Newtonsoft.Json.Linq.JObject.Parse(json);
 
                             var data = Convert.ToString(parseObject["rates"][curr]);
