@@ -417,6 +417,7 @@ namespace ECommerceApp.Views
                 double rate = model.FindLast(s => s.destination == curr_dest.destination && s.delivery_type == curr_type.delivery_type).amount;
 
                 double universal_rate = double.Parse(Preferences.Get("ship_rate", 1.0).ToString());
+                rate = rate * universal_rate;
 
                 lbl_shipping.Text = rate.ToString("0,0");
 
