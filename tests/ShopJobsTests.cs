@@ -144,6 +144,11 @@ public class ShopJobsTests : AppTest
         Assert.Contains("ORDER NO :: ", cart);
         Assert.Contains("lv_menuList 0. USB-C Charger 65W | Quantity: 3", cart);
         Assert.DoesNotContain("ThinkPad", cart);
+        var cartNo = Preferences.Get("cartno", "0");
+        Preferences.Set("cartno", "1");
+        Assert.Contains("cmdCheckOut: [CHECKOUT] (disabled)", Do("tap cmdCurrency", "UGX"));
+        Preferences.Set("cartno", cartNo);
+        Assert.Contains("cmdCheckOut: [CHECKOUT]\n", Do("tap cmdCurrency", "UGX"));
     }
 
     [Fact]

@@ -99,7 +99,7 @@ namespace ECommerceApp.Views
 
                 Preferences.Set("cartItems", item_count.ToString());
                 Preferences.Set("carttotal", sub_cart.ToString());
-
+                cmdCheckOut.IsEnabled = true;
 
                 ShipDataUpdate();
             }
