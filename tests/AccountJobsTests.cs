@@ -108,6 +108,8 @@ public class AccountJobsTests : AppTest
         File.WriteAllBytes(photo, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
         LogIn();
         Assert.Contains("cmdUploadPhoto: [Close]", Do("tap cmdEditProfile"));
+        Assert.Contains("cmdUploadPhoto: [Close]", Do("tap cmdSelectPhoto", "Take Photo", photo + ".missing"));
+        Assert.Contains("[alert] Exception taking photo: Could not find file", Output.ToString());
         Assert.Contains("cmdUploadPhoto: [Upload File]", Do("tap cmdSelectPhoto", "From Gallery", photo));
         Assert.Contains("cmdUploadPhoto: [Close]", Do("tap cmdUploadPhoto"));
         Assert.Contains("[toast] Upload Complete", Output.ToString());

@@ -146,25 +146,31 @@ namespace ECommerceApp.Views
             }
             else if (action == "Take Photo")
             {
-                var mediaOptions = new Plugin.Media.Abstractions.StoreCameraMediaOptions
+                try
                 {
-                    Name = "MyPhoto.jpg",
-                    AllowCropping = true,
-                    SaveMetaData = false
-                };
+                    var mediaOptions = new Plugin.Media.Abstractions.StoreCameraMediaOptions
+                    {
+                        Name = "MyPhoto.jpg",
+                        AllowCropping = true,
+                        SaveMetaData = false
+                    };
 
-                var selectedImageFile = await CrossMedia.Current.TakePhotoAsync(mediaOptions);
+                    var selectedImageFile = await CrossMedia.Current.TakePhotoAsync(mediaOptions);
 
-                if (selectedImageFile == null)
-                    return;
+                    if (selectedImageFile == null)
+                        return;
 
-                fileStream = new StreamContent(selectedImageFile.GetStream());
-                uploaded_filename = selectedImageFile.Path;
-                img_myphoto.Source = ImageSource.FromFile(selectedImageFile.Path);
-                cmdUploadPhoto.Text = "Upload File";
-                cmdSelectPhoto.IsVisible = false;
-                cmdUploadPhoto.BackgroundColor = Color.Black;
-
+                    fileStream = new StreamContent(selectedImageFile.GetStream());
+                    uploaded_filename = selectedImageFile.Path;
+                    img_myphoto.Source = ImageSource.FromFile(selectedImageFile.Path);
+                    cmdUploadPhoto.Text = "Upload File";
+                    cmdSelectPhoto.IsVisible = false;
+                    cmdUploadPhoto.BackgroundColor = Color.Black;
+                }
+                catch (Exception ex)
+                {
+                    Acr.UserDialogs.UserDialogs.Instance.Alert("Exception taking photo: " + ex.Message, null, null);
+                }
             }
 
 
