@@ -63,6 +63,7 @@ namespace ECommerceApp.Views
             }
             catch (Exception r)
             {
+                Acr.UserDialogs.UserDialogs.Instance.Alert("Sorry. The service areas could not be read. Check your link and try again");
             }
         }
 
@@ -85,6 +86,11 @@ namespace ECommerceApp.Views
                     try
                     {
                         ServiceAreaModel ssss = txtDestination.SelectedItem as ServiceAreaModel;
+                        if (ssss == null)
+                        {
+                            Acr.UserDialogs.UserDialogs.Instance.Alert("You MUST select a location first");
+                            return;
+                        }
                         string linkline = MobileConfig.TechLink + string.Format("?data=ServiceRequest&clientid={0}&job_region={1}&job_details={2}&serviceID={3}", Preferences.Get("username", "-"), ssss.Sno, Uri.EscapeDataString(txtJobDescription.Text ?? ""), Preferences.Get("curServiceID","0"));
                         string f = await _client.GetStringAsync(linkline);
                         Acr.UserDialogs.UserDialogs.Instance.Toast(f);

@@ -59,6 +59,7 @@ namespace ECommerceApp.Views
             }
             catch (Exception)
             {
+                UserDialogs.Instance.Alert("Sorry. Your details could not be read. Check your link and try again");
             }
         }
 

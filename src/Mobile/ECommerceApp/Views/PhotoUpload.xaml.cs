@@ -64,11 +64,12 @@ namespace ECommerceApp.Views
 
                     if (response.IsSuccessStatusCode)
                     {
-                        var content = response.Content.ReadAsStringAsync();
+                        var content = response.Content.ReadAsStringAsync().Result;
+                        formData.Dispose();
 
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            CrossToastPopUp.Current.ShowToastSuccess("Upload Complete" + response, Plugin.Toast.Abstractions.ToastLength.Short);
+                            CrossToastPopUp.Current.ShowToastSuccess("Upload Complete. " + content, Plugin.Toast.Abstractions.ToastLength.Short);
 
                             cmdUploadPhoto.Text = "Close";
                             cmdUploadPhoto.BackgroundColor = Color.Red;

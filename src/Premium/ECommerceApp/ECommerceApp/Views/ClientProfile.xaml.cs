@@ -81,6 +81,11 @@ namespace ECommerceApp.Views
                                                            Keyboard.Default,
                                                             "");
 
+                if (currpass == null)
+                {
+                    return;
+                }
+
                 await PasswordCheck(currpass);
 
             }
@@ -223,7 +228,9 @@ namespace ECommerceApp.Views
             }
 
             catch (Exception)
-            { }
+            {
+                Acr.UserDialogs.UserDialogs.Instance.Alert("Sorry. Your profile could not be read. Check your link and try again");
+            }
         }
 
         private void DisplayProfile()
