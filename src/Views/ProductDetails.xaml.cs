@@ -192,6 +192,8 @@ namespace ECommerceApp.Views
                     }
                     catch (Exception)
                     {
+                        lv_comments.HeightRequest = 10;
+                        UserDialogs.Instance.Alert("Sorry. A connection to Contoso Shop could not be made. Check your link and try again");
                     }
                 }
                 else

@@ -50,7 +50,7 @@ namespace ECommerceApp.Views
                     string semRequest = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=GetCart&cartNo={0}",
                                   Preferences.Get("orderNo", "0"));
 
-                    Preferences.Set("orderitems_json", await _client.GetStringAsync(semRequest));
+                    Preferences.Set("orderitems_json" + Preferences.Get("orderNo", "0"), await _client.GetStringAsync(semRequest));
                 }
                 catch (Exception x)
                 {
@@ -68,7 +68,7 @@ namespace ECommerceApp.Views
             {
                 List<CartModel> FeaturedProducts = new List<CartModel>(
                               JsonConvert.DeserializeObject<List<CartModel>>(
-                                  Preferences.Get("orderitems_json", "[]")
+                                  Preferences.Get("orderitems_json" + Preferences.Get("orderNo", "0"), "[]")
                                   ));
 
                 lv_menuList.FlowItemsSource = FeaturedProducts;

@@ -183,6 +183,7 @@ namespace ECommerceApp.Views
             }
             catch (Exception d)
             {
+                UserDialogs.Instance.Alert("Sorry. A connection to Bluebell Traders could not be made. Check your link and try again");
             }
         }
 
@@ -255,7 +256,7 @@ namespace ECommerceApp.Views
                 }
                 catch (Exception er)
                 {
-
+                    UserDialogs.Instance.Toast("Quantity Not Updated");
                 }
 
             }
