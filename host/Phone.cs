@@ -55,15 +55,15 @@ public static class Phone
             case ("tap", ToolbarItem toolbarItem): toolbarItem.Activate(); break;
             case ("tap", TapGestureRecognizer tap): tap.SendTapped((View)tap.Parent); break;
             case ("tap", null):
-                var text = command.Substring(4);
+                var text = command.Length > 4 ? command.Substring(4) : "";
                 if (page.ToolbarItems.FirstOrDefault(t => t.Text == text) is ToolbarItem item) item.Activate();
                 else if (Views(page).OfType<Button>().FirstOrDefault(b => b.Text == text) is Button labelled) labelled.SendClicked();
                 else Console.WriteLine("nothing to tap: " + text);
                 break;
             case ("type", InputView input): input.Text = words.Length > 2 ? words[2] : ""; break;
-            case ("pick", Picker picker): picker.SelectedIndex = int.Parse(words[2]); break;
-            case ("item", FlowListView list): list.FlowPerformTap(list, list.FlowItemsSource[int.Parse(words[2])]); break;
-            case ("item", CarouselViewControl carousel):
+            case ("pick", Picker picker) when words.Length > 2: picker.SelectedIndex = int.Parse(words[2]); break;
+            case ("item", FlowListView list) when words.Length > 2: list.FlowPerformTap(list, list.FlowItemsSource[int.Parse(words[2])]); break;
+            case ("item", CarouselViewControl carousel) when words.Length > 2:
                 var content = (View)carousel.ItemTemplate.CreateContent();
                 content.BindingContext = carousel.ItemsSource.Cast<object>().ElementAt(int.Parse(words[2]));
                 var photo = Views(content).OfType<View>().First(v => v.GestureRecognizers.Count > 0);
