@@ -238,5 +238,7 @@ public class ShopJobsTests : AppTest
         Assert.Contains("| CUR :: ZAR", Do("tap cmdCurrency", "XYZ"));
         Assert.Contains("[alert] Sorry. The rate of XYZ could not be found.", Output.ToString());
         Assert.Equal(("ZAR", "0.005"), (Preferences.Get("Currency", "-"), Preferences.Get("Rate", "-")));
+        Assert.Contains("SHIPPING\n25\n", Do("pick txtDestination 0"));
+        Assert.Equal("91000", Preferences.Get("paytotal", "-"));
     }
 }

@@ -426,7 +426,7 @@ namespace ECommerceApp.Views
 
                 lbl_finaltotal.Text = (total + 1000).ToString("0,0");
 
-                Preferences.Set("paytotal", Math.Round((total + 1000), 0));
+                Preferences.Set("paytotal", Math.Round((total / Preferences.Get("Rate", 1.0) + 1000), 0));
             }
             catch (Exception er)
             {
