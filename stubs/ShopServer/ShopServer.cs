@@ -1,8 +1,8 @@
 // Stand-in for the shop's server (mobile/mobile_api.aspx and mobile/techapi.aspx) and for the exchange-rate service
 // (latest?base=X), which can't be had here: a small working server on 127.0.0.1, written from the app's calls. It keeps
-// its state in memory, seeded at start from seed.json. Alone: dotnet run --project stubs/ShopServer [port];
-// in-process, on a free port: new ShopServer().Url. A payment stays pending until the mobile-money network's callback,
-// data=PayApproved&cartNo=N, approves it: no page of the app calls it.
+// its state in memory, seeded at start from seed.json (shipping amounts in ZAR), and an access log of each request.
+// Alone: dotnet run --project stubs/ShopServer [port]; in-process, on a free port: new ShopServer().Url. A payment stays
+// pending until the mobile-money network's callback, data=PayApproved&cartNo=N, approves it: no page of the app calls it.
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
