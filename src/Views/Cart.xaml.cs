@@ -62,8 +62,8 @@ namespace ECommerceApp.Views
             {
                 try
                 {
-                    string FullMenuUri = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=GetCart&cartNo={0}", Preferences.Get("cartno", "0"));
-                    var result = await _client.GetStringAsync(FullMenuUri);
+                    string cartUri = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=GetCart&cartNo={0}", Preferences.Get("cartno", "0"));
+                    var result = await _client.GetStringAsync(cartUri);
                     Preferences.Set("cart_json", result);
                 }
                 catch (Exception d)
@@ -133,10 +133,10 @@ namespace ECommerceApp.Views
                     var CartNo = myRandom.Next(10000, 99999).ToString();
 
                     string REQUEST_STRING_CART = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=CreateCart&cartNo={0}&username={1}", CartNo, Preferences.Get("username", CartNo));
-                    var result2 = await _client.GetStringAsync(REQUEST_STRING_CART);
-                    Preferences.Set("cartno", result2);
+                    var result = await _client.GetStringAsync(REQUEST_STRING_CART);
+                    Preferences.Set("cartno", result);
 
-                    UserDialogs.Instance.Toast("New Cart Created. No: " + result2);
+                    UserDialogs.Instance.Toast("New Cart Created. No: " + result);
                 }
                 else
                 {
@@ -164,9 +164,9 @@ namespace ECommerceApp.Views
             try
             {
                 string REQUEST_STRING_CART = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=ShippingInfo");
-                var result2 = await _client.GetStringAsync(REQUEST_STRING_CART);
+                var result = await _client.GetStringAsync(REQUEST_STRING_CART);
 
-                Preferences.Set("ship_json", result2);
+                Preferences.Set("ship_json", result);
 
                 List<Models.ShippingModel> model = new List<Models.ShippingModel>(JsonConvert.DeserializeObject<List<Models.ShippingModel>>(Preferences.Get("ship_json", "[]")));
 
@@ -225,9 +225,7 @@ namespace ECommerceApp.Views
 
         private async void lv_menuList_FlowItemTapped(object sender, ItemTappedEventArgs e)
         {
-            var item = e.Item;
-
-            CartModel CartItem = (CartModel)item;
+            CartModel CartItem = (CartModel)e.Item;
 
             var response = await UserDialogs.Instance.ActionSheetAsync(CartItem.product_name, "Cancel", null, null, "Change Quantity", "Delete Item");
 
@@ -248,9 +246,9 @@ namespace ECommerceApp.Views
                 {
                     double qty_new = double.Parse(await DisplayPromptAsync("Quantity Update", "Enter Quantity"));
 
-                    double zzz = CartItem.price * qty_new;
+                    double newTotal = CartItem.price * qty_new;
 
-                    await AdjustQuantity(CartItem.ID.ToString(), qty_new.ToString(), zzz.ToString());
+                    await AdjustQuantity(CartItem.ID.ToString(), qty_new.ToString(), newTotal.ToString());
 
                     await RefreshCart();
                 }
@@ -294,9 +292,9 @@ namespace ECommerceApp.Views
                 {
 
                     string REQUEST_STRING_CART = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=DeleteItem&cid={0}", ItemID);
-                    var result2 = await _client.GetStringAsync(REQUEST_STRING_CART);
+                    var result = await _client.GetStringAsync(REQUEST_STRING_CART);
 
-                    UserDialogs.Instance.Toast(result2);
+                    UserDialogs.Instance.Toast(result);
 
                 }
                 catch (Exception d)
@@ -324,9 +322,9 @@ namespace ECommerceApp.Views
                 {
 
                     string REQUEST_STRING_CART = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=ChangeQty&cid={0}&qty={1}&total={2}", ItemID,qty,total);
-                    var result2 = await _client.GetStringAsync(REQUEST_STRING_CART);
+                    var result = await _client.GetStringAsync(REQUEST_STRING_CART);
 
-                    UserDialogs.Instance.Toast(result2);
+                    UserDialogs.Instance.Toast(result);
 
                 }
                 catch (Exception d)
@@ -417,12 +415,12 @@ namespace ECommerceApp.Views
 
                 double rate = model.FindLast(s => s.destination == curr_dest.destination && s.delivery_type == curr_type.delivery_type).amount;
 
-                double universal_rate = double.Parse(Preferences.Get("ship_rate", 1.0).ToString());
+                double universal_rate = Preferences.Get("ship_rate", 1.0);
                 rate = rate * universal_rate;
 
                 lbl_shipping.Text = rate.ToString("0,0");
 
-                double total = (rate + double.Parse(Preferences.Get("carttotal", "0").ToString()));
+                double total = (rate + double.Parse(Preferences.Get("carttotal", "0")));
 
                 lbl_finaltotal.Text = (total + 1000).ToString("0,0");
 

@@ -51,8 +51,8 @@ namespace ECommerceApp.Views
                 UserDialogs.Instance.Alert("Sorry! No Internet Connection", null, null);
             }
 
-            var my_jsonDino = Preferences.Get("category_json", "[]");
-            var listCategories = new List<CategoryModel>(JsonConvert.DeserializeObject<List<CategoryModel>>(my_jsonDino));
+            var categoriesJson = Preferences.Get("category_json", "[]");
+            var listCategories = new List<CategoryModel>(JsonConvert.DeserializeObject<List<CategoryModel>>(categoriesJson));
 
             lv_menuList.FlowItemsSource = listCategories;
             lv_menuList.FlowUseAbsoluteLayoutInternally = true;

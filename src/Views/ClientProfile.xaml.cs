@@ -103,9 +103,9 @@ namespace ECommerceApp.Views
                         string DataString = MobileConfig.GetWebAddress() +
                             String.Format("mobile_api.aspx?data=PasswordCheck&username={0}",
                              Uri.EscapeDataString(Preferences.Get("username", "-")));
-                        var Password = new FormUrlEncodedContent(new Dictionary<string, string> { { "pass", CurrPass ?? "" } });
+                        var passwordForm = new FormUrlEncodedContent(new Dictionary<string, string> { { "pass", CurrPass ?? "" } });
 
-                        string response = await (await _client.PostAsync(DataString, Password)).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
+                        string response = await (await _client.PostAsync(DataString, passwordForm)).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
                         
                         if (response == "Denied")
                         {
@@ -158,9 +158,9 @@ namespace ECommerceApp.Views
                         string DataString = MobileConfig.GetWebAddress() +
                             String.Format("mobile_api.aspx?data=PasswordChange&username={0}",
                              Uri.EscapeDataString(Preferences.Get("username", "-")));
-                        var Password = new FormUrlEncodedContent(new Dictionary<string, string> { { "pass", newPass ?? "" } });
+                        var passwordForm = new FormUrlEncodedContent(new Dictionary<string, string> { { "pass", newPass ?? "" } });
 
-                        string response = await (await _client.PostAsync(DataString, Password)).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
+                        string response = await (await _client.PostAsync(DataString, passwordForm)).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
                         Acr.UserDialogs.UserDialogs.Instance.Toast(response);
 
                         return;
@@ -211,8 +211,8 @@ namespace ECommerceApp.Views
                 }
 
 
-                var jsonFromRS = Preferences.Get("clientdata_json", "[]");
-                List<ClientModel> clientinfo = new List<ClientModel>(JsonConvert.DeserializeObject<IEnumerable<ClientModel>>(jsonFromRS));
+                var jsonClientList = Preferences.Get("clientdata_json", "[]");
+                List<ClientModel> clientinfo = new List<ClientModel>(JsonConvert.DeserializeObject<IEnumerable<ClientModel>>(jsonClientList));
 
                
 

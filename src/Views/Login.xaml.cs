@@ -54,9 +54,9 @@ namespace ECommerceApp.Views
                     {
 
                         var url = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=Login&username={0}&cartNo={1}&carttotal={2}", Uri.EscapeDataString(txtEmail.Text ?? ""), Uri.EscapeDataString(Preferences.Get("cartno", "0") ?? ""), Uri.EscapeDataString(Preferences.Get("carttotal", "0") ?? ""));
-                        var pass = new FormUrlEncodedContent(new Dictionary<string, string> { { "pass", txtPassword.Text ?? "" } });
+                        var passwordForm = new FormUrlEncodedContent(new Dictionary<string, string> { { "pass", txtPassword.Text ?? "" } });
 
-                        string result = await (await _client.PostAsync(url, pass)).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
+                        string result = await (await _client.PostAsync(url, passwordForm)).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
 
                         if (result == "Denied")
                         {

@@ -26,11 +26,11 @@ namespace ECommerceApp.Views
 
         protected override async void OnAppearing()
         {
-            using (var dialog = UserDialogs.Instance.Loading("Loading Tech Jobs...")) { await RefreshCart(); }
+            using (var dialog = UserDialogs.Instance.Loading("Loading Tech Jobs...")) { await RefreshJobs(); }
             base.OnAppearing();
         }
 
-        protected async Task RefreshCart()
+        protected async Task RefreshJobs()
         {
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
@@ -52,9 +52,9 @@ namespace ECommerceApp.Views
             }
             try
             {
-                var cartData = JsonConvert.DeserializeObject<List<TechJobModel>>(Preferences.Get("jobs_json", "[]"));
-                List<TechJobModel> myCart = new List<TechJobModel>(cartData);
-                lv_menuList.FlowItemsSource = myCart.OrderByDescending(x => x.ID).ToList();
+                var jobsData = JsonConvert.DeserializeObject<List<TechJobModel>>(Preferences.Get("jobs_json", "[]"));
+                List<TechJobModel> myJobs = new List<TechJobModel>(jobsData);
+                lv_menuList.FlowItemsSource = myJobs.OrderByDescending(x => x.ID).ToList();
                 lv_menuList.FlowUseAbsoluteLayoutInternally = true; 
                 lv_menuList.FlowColumnCount = 1;
                 lv_menuList.FlowRowBackgroundColor = Color.Transparent;

@@ -25,12 +25,12 @@ namespace ECommerceApp.Views
         {
             using (UserDialogs.Instance.Loading("Loading Orders..."))
             {
-                await RefreshCart();
+                await RefreshOrders();
             }
             
             base.OnAppearing();
         }
-        protected async Task RefreshCart()
+        protected async Task RefreshOrders()
         {
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
@@ -72,10 +72,10 @@ namespace ECommerceApp.Views
 
         private async void lv_menuList_FlowItemTapped(object sender, ItemTappedEventArgs e)
         {
-            var CartItem = (OrderModel)e.Item;
-            if (await UserDialogs.Instance.ConfirmAsync("View Details?", "Order No: " + CartItem.ID, "Yes", "Cancel"))
+            var order = (OrderModel)e.Item;
+            if (await UserDialogs.Instance.ConfirmAsync("View Details?", "Order No: " + order.ID, "Yes", "Cancel"))
             {
-                Preferences.Set("orderNo", CartItem.ID.ToString());
+                Preferences.Set("orderNo", order.ID.ToString());
                 await Navigation.PushAsync(new OrderDetails());
             }
         }

@@ -29,7 +29,7 @@ namespace ECommerceApp.Views
         {
             using (Acr.UserDialogs.UserDialogs.Instance.Loading("Submitting Job..."))
             {
-                await SubmitComment();
+                await SubmitJob();
             }
         }
 
@@ -41,7 +41,6 @@ namespace ECommerceApp.Views
                 {
                     try
                     {
-                        ServiceAreaModel ssss = txtDestination.SelectedItem as ServiceAreaModel;
                         string linkline = MobileConfig.TechLink + string.Format("?data=ServiceAreas");
                         Preferences.Set("servicearea_json", await _client.GetStringAsync(linkline));
                     }
@@ -56,8 +55,8 @@ namespace ECommerceApp.Views
                     Acr.UserDialogs.UserDialogs.Instance.Alert("Caution! No Internet! Saved Data will be used");
                 }
 
-                List<ServiceAreaModel> dsds = new List<ServiceAreaModel>(JsonConvert.DeserializeObject<List<ServiceAreaModel>>(Preferences.Get("servicearea_json", "[]")));
-                txtDestination.ItemsSource = dsds;
+                List<ServiceAreaModel> serviceAreas = new List<ServiceAreaModel>(JsonConvert.DeserializeObject<List<ServiceAreaModel>>(Preferences.Get("servicearea_json", "[]")));
+                txtDestination.ItemsSource = serviceAreas;
                 txtDestination.SelectedIndex = 0;
 
             }
@@ -76,7 +75,7 @@ namespace ECommerceApp.Views
             base.OnAppearing();
         }
 
-        protected async Task SubmitComment()
+        protected async Task SubmitJob()
         {
             try
             {                
@@ -85,15 +84,15 @@ namespace ECommerceApp.Views
                 {
                     try
                     {
-                        ServiceAreaModel ssss = txtDestination.SelectedItem as ServiceAreaModel;
-                        if (ssss == null)
+                        ServiceAreaModel serviceArea = txtDestination.SelectedItem as ServiceAreaModel;
+                        if (serviceArea == null)
                         {
                             Acr.UserDialogs.UserDialogs.Instance.Alert("You MUST select a location first");
                             return;
                         }
-                        string linkline = MobileConfig.TechLink + string.Format("?data=ServiceRequest&clientid={0}&job_region={1}&job_details={2}&serviceID={3}", Preferences.Get("username", "-"), ssss.Sno, Uri.EscapeDataString(txtJobDescription.Text ?? ""), Preferences.Get("curServiceID","0"));
-                        string f = await _client.GetStringAsync(linkline);
-                        Acr.UserDialogs.UserDialogs.Instance.Toast(f);
+                        string linkline = MobileConfig.TechLink + string.Format("?data=ServiceRequest&clientid={0}&job_region={1}&job_details={2}&serviceID={3}", Preferences.Get("username", "-"), serviceArea.Sno, Uri.EscapeDataString(txtJobDescription.Text ?? ""), Preferences.Get("curServiceID","0"));
+                        string response = await _client.GetStringAsync(linkline);
+                        Acr.UserDialogs.UserDialogs.Instance.Toast(response);
                     }
                     catch (Exception k)
                     {

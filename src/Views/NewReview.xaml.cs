@@ -44,8 +44,8 @@ namespace ECommerceApp.Views
                     UserDialogs.Instance.Alert("Caution! No Internet! Saved Data will be used");
                 }
 
-                var josnClientList = Preferences.Get("clientdata_json", "[]");
-                var clientList = new List<ClientModel>(JsonConvert.DeserializeObject<List<ClientModel>>(josnClientList));
+                var jsonClientList = Preferences.Get("clientdata_json", "[]");
+                var clientList = new List<ClientModel>(JsonConvert.DeserializeObject<List<ClientModel>>(jsonClientList));
 
                 foreach (var item in clientList)
                 {

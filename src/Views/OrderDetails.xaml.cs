@@ -36,21 +36,21 @@ namespace ECommerceApp.Views
         {
           
             //forces a request
-            using (UserDialogs.Instance.Loading("Loading...")) await RefreshCart();
+            using (UserDialogs.Instance.Loading("Loading...")) await RefreshOrderItems();
             base.OnAppearing();
         }
 
-        protected async Task RefreshCart()
+        protected async Task RefreshOrderItems()
         { 
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
                 try
                 {
                     //request
-                    string semRequest = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=GetCart&cartNo={0}",
+                    string orderItemsRequest = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=GetCart&cartNo={0}",
                                   Preferences.Get("orderNo", "0"));
 
-                    Preferences.Set("orderitems_json" + Preferences.Get("orderNo", "0"), await _client.GetStringAsync(semRequest));
+                    Preferences.Set("orderitems_json" + Preferences.Get("orderNo", "0"), await _client.GetStringAsync(orderItemsRequest));
                 }
                 catch (Exception x)
                 {
@@ -66,24 +66,22 @@ namespace ECommerceApp.Views
             //deserializes our json
             try
             {
-                List<CartModel> FeaturedProducts = new List<CartModel>(
+                List<CartModel> orderItems = new List<CartModel>(
                               JsonConvert.DeserializeObject<List<CartModel>>(
                                   Preferences.Get("orderitems_json" + Preferences.Get("orderNo", "0"), "[]")
                                   ));
 
-                lv_menuList.FlowItemsSource = FeaturedProducts;
+                lv_menuList.FlowItemsSource = orderItems;
                 lv_menuList.FlowUseAbsoluteLayoutInternally = true;
                 lv_menuList.FlowColumnCount = 1;
                 lv_menuList.FlowRowBackgroundColor = Color.Transparent;
                 lv_menuList.FlowColumnExpand = DLToolkit.Forms.Controls.FlowColumnExpand.Proportional;
 
                 double SubTotal = 0;
-                double Qty = 0;
 
-                foreach (CartModel cart in FeaturedProducts)
+                foreach (CartModel cart in orderItems)
                 {
                     SubTotal += cart.total_amount;
-                    Qty++;
                 }
 
 
@@ -106,10 +104,10 @@ namespace ECommerceApp.Views
 
         async void lv_menuList_FlowItemTapped(object sender, ItemTappedEventArgs e)
         {
-            CartModel GetOrder = (CartModel)e.Item;
+            CartModel orderItem = (CartModel)e.Item;
 
-            var RenuAction = await Acr.UserDialogs.UserDialogs.Instance.ActionSheetAsync(
-                GetOrder.product_name, "Cancel", null, null,
+            await Acr.UserDialogs.UserDialogs.Instance.ActionSheetAsync(
+                orderItem.product_name, "Cancel", null, null,
                 "Change Quantity", "Delete Item");
         }
     }

@@ -148,9 +148,9 @@ namespace ECommerceApp.Views
                     var result = await _client.GetStringAsync(url);
                     Preferences.Set("prodimg_json", result);
 
-                    List<ProductPhotoModel> categories = new List<ProductPhotoModel>(JsonConvert.DeserializeObject<List<ProductPhotoModel>>(Preferences.Get("prodimg_json", "[]")));
+                    List<ProductPhotoModel> photos = new List<ProductPhotoModel>(JsonConvert.DeserializeObject<List<ProductPhotoModel>>(Preferences.Get("prodimg_json", "[]")));
                     List<string> listLinks = new List<string>();
-                    foreach (ProductPhotoModel c in categories)
+                    foreach (ProductPhotoModel c in photos)
                     {
                         listLinks.Add(c.photoLink);
                     }
@@ -225,12 +225,12 @@ namespace ECommerceApp.Views
         {
             try
             {
-                var vm = new Stormlion.PhotoBrowser.PhotoBrowser();
+                var photoBrowser = new Stormlion.PhotoBrowser.PhotoBrowser();
                 List<Stormlion.PhotoBrowser.Photo> list = new List<Stormlion.PhotoBrowser.Photo>();
 
-                List<ProductPhotoModel> categories = new List<ProductPhotoModel>(JsonConvert.DeserializeObject<List<ProductPhotoModel>>(Preferences.Get("prodimg_json", "[]")));
+                List<ProductPhotoModel> photos = new List<ProductPhotoModel>(JsonConvert.DeserializeObject<List<ProductPhotoModel>>(Preferences.Get("prodimg_json", "[]")));
                 int x = 1;
-                foreach (ProductPhotoModel c in categories)
+                foreach (ProductPhotoModel c in photos)
                 {
                     Stormlion.PhotoBrowser.Photo tmpPhoto = new Stormlion.PhotoBrowser.Photo();
                     tmpPhoto.URL = c.photoLink;
@@ -239,8 +239,8 @@ namespace ECommerceApp.Views
                     list.Add(tmpPhoto);
                     ++x;
                 }
-                vm.Photos = list;
-                vm.Show();
+                photoBrowser.Photos = list;
+                photoBrowser.Show();
                 UserDialogs.Instance.Toast("Swipe Up to Close");
             }
             catch(Exception) {

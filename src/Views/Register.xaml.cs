@@ -32,9 +32,9 @@ namespace ECommerceApp.Views
                     try
                     {
                         string Address = MobileConfig.GetWebAddress() + string.Format("mobile_api.aspx?data=CreateAccount&user_email={0}&user_phone={1}&city={2}&user_address={3}&user_names={4}", Uri.EscapeDataString(txtEmail.Text ?? string.Empty), Uri.EscapeDataString(txtPhone.Text ?? string.Empty), Uri.EscapeDataString(txtCity.Text ?? string.Empty), Uri.EscapeDataString(txtAddress.Text ?? string.Empty), Uri.EscapeDataString(txtFullName.Text ?? string.Empty));
-                        var Password = new FormUrlEncodedContent(new Dictionary<string, string> { { "user_password", txtPassword.Text ?? string.Empty } });
+                        var passwordForm = new FormUrlEncodedContent(new Dictionary<string, string> { { "user_password", txtPassword.Text ?? string.Empty } });
 
-                        var result = await (await _client.PostAsync(Address, Password)).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
+                        var result = await (await _client.PostAsync(Address, passwordForm)).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
                         if (result.Contains("Created"))
                         {
                             Acr.UserDialogs.UserDialogs.Instance.Toast(result);
