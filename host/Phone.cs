@@ -30,7 +30,7 @@ public static class Phone
 
     public static App Start(string serverUrl)
     {
-        MobileConfig.ApplInk = serverUrl + "mobile/";
+        MobileConfig.AppLink = serverUrl + "mobile/";
         MobileConfig.TechLink = serverUrl + "mobile/techapi.aspx";
         MobileConfig.RateLink = serverUrl;
         App app = null;

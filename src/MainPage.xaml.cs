@@ -266,7 +266,7 @@ namespace ECommerceApp
 
                 try
                 {
-                    string api_url = MobileConfig.ApplInk + string.Format("mobile_api.aspx?data=Categories");
+                    string api_url = MobileConfig.AppLink + string.Format("mobile_api.aspx?data=Categories");
 
                     var categoriesJson = await _client.GetStringAsync(api_url);
 

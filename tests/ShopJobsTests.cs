@@ -170,10 +170,10 @@ public class ShopJobsTests : AppTest
         Assert.Contains("img_confirm: File: icon_failed.png", Do("tap cmdCheckOut"));
         Call("mobile_api.aspx", "PayApproved&cartNo=" + cartNo);
         Assert.Contains("Payment completed. Thank you for shopping with us.\ncmdCheckOut: [Back to Home]", Do("tap cmdCheckOut"));
-        MobileConfig.ApplInk = "http://127.0.0.1:9/mobile/";
+        MobileConfig.AppLink = "http://127.0.0.1:9/mobile/";
         Do("tap cmdCheckOut");
         Assert.IsType<PayConfirmation>(Top);
-        MobileConfig.ApplInk = Server.Url + "mobile/";
+        MobileConfig.AppLink = Server.Url + "mobile/";
         Do("tap cmdCheckOut");
         Assert.IsType<ECommerceApp.MainPage>(Top);
         Assert.NotEqual(cartNo, Preferences.Get("cartno", "0"));
@@ -199,11 +199,11 @@ public class ShopJobsTests : AppTest
         Do("tap cmdPayment");
         Assert.Equal("256701234567", Preferences.Get("PayPhone", "-"));
         var cartNo = Preferences.Get("cartno", "0");
-        MobileConfig.ApplInk = "http://127.0.0.1:9/mobile/";
+        MobileConfig.AppLink = "http://127.0.0.1:9/mobile/";
         Do("tap cmdCancel");
         Assert.IsType<PayConfirmation>(Top);
         Assert.Equal((cartNo, "Y"), (Preferences.Get("cartno", "0"), Preferences.Get("PendingPayment", "N")));
-        MobileConfig.ApplInk = Server.Url + "mobile/";
+        MobileConfig.AppLink = Server.Url + "mobile/";
         Do("tap cmdCancel");
         Assert.Contains("[alert] Order Cancelled", Output.ToString());
         Assert.IsType<ECommerceApp.MainPage>(Top);

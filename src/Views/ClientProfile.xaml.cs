@@ -239,7 +239,7 @@ namespace ECommerceApp.Views
             this.lbl_emails.Text = "Email: " + Preferences.Get("client_email", "-");
             this.lbl_phone.Text = "Phone: " + Preferences.Get("client_phone", "-");
             this.lbl_date_created.Text = "Created: " + Preferences.Get("client_date", "-");
-            this.img_photo.Source = ImageSource.FromUri(new Uri(MobileConfig.UserPhotolInk + Preferences.Get("client_photo", "-")));
+            this.img_photo.Source = ImageSource.FromUri(new Uri(MobileConfig.UserPhotoLink + Preferences.Get("client_photo", "-")));
 
             this.lv_menuList.FlowItemsSource = new List<MenuItemModel>()
             {
